@@ -95,6 +95,7 @@ namespace Quaveria
 
 				Vehicle NCar = World.GetClosestVehicle(PlayerPos, 5f);
 				Vehicle PlayerCur = Player.CurrentVehicle;
+				if (NCar == null) { return; }
 				Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, NCar, -1);
 
 				// A car found within 5 units must have someone in the driver seat (-1) for the
@@ -254,6 +255,7 @@ namespace Quaveria
 			{
 				Ped Player = Game.Player.Character;
 				Vehicle PlayerCur = Player.CurrentVehicle;
+				if (PlayerCur == null) { return; }
 				Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PlayerCur, -1);
 
 				// Drive-by toggle; MH chooses between enabling and disabling, and both branches
