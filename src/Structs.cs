@@ -44,7 +44,7 @@ namespace Quaveria
 
         public class SetupEntry
         {
-            public SetupEntry(String section, String name, String value)
+            internal SetupEntry(String section, String name, String value)
             {
                 Section = section;
                 Name = name;
