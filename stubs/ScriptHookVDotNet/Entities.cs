@@ -90,7 +90,8 @@ namespace GTA
         /// </summary>
         internal void Sit(Vehicle vehicle, VehicleSeat seat)
         {
-            if (vehicle.GetPedOnSeat(seat) != null && vehicle.GetPedOnSeat(seat) != this)
+            Ped occupant = vehicle.GetPedOnSeat(seat);
+            if (occupant != null && occupant != this)
             {
                 return;
             }

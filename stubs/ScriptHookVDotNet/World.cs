@@ -51,10 +51,11 @@ namespace GTA
             foreach (Entity entity in Entities)
             {
                 Vehicle vehicle = entity as Vehicle;
-                if (vehicle != null && vehicle.Position.DistanceTo(position) <= best)
+                float distance = vehicle != null ? vehicle.Position.DistanceTo(position) : float.MaxValue;
+                if (distance <= best)
                 {
                     closest = vehicle;
-                    best = vehicle.Position.DistanceTo(position);
+                    best = distance;
                 }
             }
             return closest;
