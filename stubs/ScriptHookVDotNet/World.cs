@@ -51,7 +51,11 @@ namespace GTA
             foreach (Entity entity in Entities)
             {
                 Vehicle vehicle = entity as Vehicle;
-                float distance = vehicle != null ? vehicle.Position.DistanceTo(position) : float.MaxValue;
+                if (vehicle == null)
+                {
+                    continue;
+                }
+                float distance = vehicle.Position.DistanceTo(position);
                 if (distance <= best)
                 {
                     closest = vehicle;
