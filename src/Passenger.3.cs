@@ -29,6 +29,7 @@ namespace Quaveria
 
 			if (!myPed.IsInVehicle())
 			{	
+				if (closestVeh == null) { return; }
         		        myPed.Task.EnterVehicle(closestVeh, VehicleSeat.Passenger);
 				Print("Enter Vehicle as Passenger", 7000);
 				// Wait pauses this script for the whole 7000 ms, so further key presses are
