@@ -44,13 +44,13 @@ namespace Quaveria
 
             // Any exit from the car, including one the script did not start, resets the flags, so
             // a later key press cannot act on a stale ride.
-            if (!playerPed.IsInVehicle()) { ModOn = false; driving = false; MH = false; Speed = false; }
+            if (!playerPed.IsInVehicle()) { ModOn = false; driving = false; DriveByOn = false; Speed = false; }
 
-            if (playerPed.IsDead) { ModOn = false; driving = false; MH = false; Speed = false; }
+            if (playerPed.IsDead) { ModOn = false; driving = false; DriveByOn = false; Speed = false; }
         }
         /// <summary>
-        /// Only one branch runs per key press. The flags ModOn, driving, MH and Speed are the whole
-        /// state shared between keys and ticks.
+        /// Only one branch runs per key press. The flags ModOn, driving, DriveByOn and Speed are the
+        /// whole state shared between keys and ticks.
         /// </summary>
         private void Passenger_KeyDown(object sender, KeyEventArgs e)
         {
@@ -126,7 +126,7 @@ namespace Quaveria
                     Function.Call((Hash)0x1098355A16064BB3, false);
                     ModOn = false;
                     driving = false;
-                    MH = false;
+                    DriveByOn = false;
                     Speed = false;
                 }
             }
@@ -183,8 +183,8 @@ namespace Quaveria
                 // Guards the seat lookup, which needs a vehicle handle.
                 if (veh == null) { return; }
                 Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, veh, -1);
-                // MH marks drive-by mode; each press flips it on or off.
-                if (veh.Exists() && driver.IsInVehicle(veh) && ModOn == true && MH == false)
+                // DriveByOn marks drive-by mode; each press flips it on or off.
+                if (veh.Exists() && driver.IsInVehicle(veh) && ModOn == true && DriveByOn == false)
                 {
                     int pgHash = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
                     int dvHash = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
@@ -208,14 +208,14 @@ namespace Quaveria
                     Function.Call((Hash)0x46F2193B3AD1D891, driver, true);
                     Function.Call((Hash)0xEB6FB9D48DDE23EC, driver, true);
                     veh.CanTiresBurst = false;
-                    MH = true;
+                    DriveByOn = true;
                     // Drive-by drops any waypoint route, so it clears driving and Speed.
                     driving = false;
                     Speed = false;
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
                     Print("Drive By Enabled", 4000);
                 }
-                else if (veh.Exists() && driver.IsInVehicle(veh) && ModOn == true && MH == true)
+                else if (veh.Exists() && driver.IsInVehicle(veh) && ModOn == true && DriveByOn == true)
                 {
                     int pgHash = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
                     int dvHash = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
@@ -226,7 +226,7 @@ namespace Quaveria
                     driver.Task.CruiseWithVehicle(veh, 15.0f, 786603);
                     driver.IsInvincible = false;
                     veh.CanTiresBurst = true;
-                    MH = false;
+                    DriveByOn = false;
                     driving = false;
                     Speed = false;
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
@@ -247,7 +247,7 @@ namespace Quaveria
             {
                 Print("Arrived At Destination", 4000);
                 driving = false;
-                MH = false;
+                DriveByOn = false;
                 Speed = false;
                 Routecont();
             }
@@ -275,7 +275,7 @@ namespace Quaveria
                 driver.Task.WarpIntoVehicle(curveh, VehicleSeat.Driver);
                 driver.Task.CruiseWithVehicle(curveh, 15.0f, 786603);
                 driving = false;
-                MH = false;
+                DriveByOn = false;
                 Speed = false;
                 Print("Driver Continue", 4000);
             }
@@ -286,7 +286,7 @@ namespace Quaveria
                 aucdriver.Task.WarpIntoVehicle(aucveh, VehicleSeat.Driver);
                 aucdriver.Task.CruiseWithVehicle(aucveh, 15.0f, 786603);
                 driving = false;
-                MH = false;
+                DriveByOn = false;
                 Speed = false;
                 Print("Driver Continue", 4000);
             }

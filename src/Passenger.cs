@@ -18,7 +18,7 @@ namespace Quaveria
 		/// <summary>
 		/// Set while drive-by mode is on; the DriveBy key toggles it.
 		/// </summary>
-		bool MH;
+		bool DriveByOn;
 		/// <summary>
 		/// Alternates the DriveWP key between normal and fast routes: false means the next press
 		/// sends a normal route, true means the next press sends a fast one.
@@ -67,7 +67,7 @@ namespace Quaveria
 			{
 				ModOn = false;
 				driving = false;
-				MH = false;
+				DriveByOn = false;
 				Speed = false;
 			}
 
@@ -75,7 +75,7 @@ namespace Quaveria
 			{
 				ModOn = false;
 				driving = false;
-				MH = false;
+				DriveByOn = false;
 				Speed = false;
 			}
 
@@ -186,7 +186,7 @@ namespace Quaveria
 
 					ModOn = false;
 					driving = false;
-					MH = false;
+					DriveByOn = false;
 					Speed = false;
 				}
 			}
@@ -258,9 +258,9 @@ namespace Quaveria
 				if (PlayerCur == null) { return; }
 				Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PlayerCur, -1);
 
-				// Drive-by toggle; MH chooses between enabling and disabling, and both branches
-				// require the player to be in passenger mode.
-				if (PlayerCur.Exists() && driver.IsInVehicle(PlayerCur) && ModOn && !MH)
+				// Drive-by toggle; DriveByOn chooses between enabling and disabling, and both
+				// branches require the player to be in passenger mode.
+				if (PlayerCur.Exists() && driver.IsInVehicle(PlayerCur) && ModOn && !DriveByOn)
 				{
 					int DriverRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
 					int PassengerRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
@@ -292,7 +292,7 @@ namespace Quaveria
 
 					PlayerCur.CanTiresBurst = false;
 
-					MH = true;
+					DriveByOn = true;
 					// Drive-by replaces any waypoint route, so route flags are cleared.
 					driving = false;
 					Speed = false;
@@ -302,7 +302,7 @@ namespace Quaveria
 					Print("Drive By Enabled", 4000);
 				}
 
-				else if (PlayerCur.Exists() && driver.IsInVehicle(PlayerCur) && ModOn && MH)
+				else if (PlayerCur.Exists() && driver.IsInVehicle(PlayerCur) && ModOn && DriveByOn)
 				{
 					int DriverRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
 					int PassengerRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
@@ -315,7 +315,7 @@ namespace Quaveria
 
 					PlayerCur.CanTiresBurst = true;
 
-					MH = false;
+					DriveByOn = false;
 					driving = false;
 					Speed = false;
 
@@ -342,7 +342,7 @@ namespace Quaveria
 				Print("Arrived At Destination", 4000);
 
 				driving = false;
-				MH = false;
+				DriveByOn = false;
 				Speed = false;
 
 				Routecont();
@@ -371,7 +371,7 @@ namespace Quaveria
 				driver.Task.WarpIntoVehicle(PlayerCur, VehicleSeat.Driver);
 				driver.Task.CruiseWithVehicle(PlayerCur, 15, 786603);
 				driving = false;
-				MH = false;
+				DriveByOn = false;
 				Speed = false;
 
 				Print("Driver Continue", 4000);
@@ -385,7 +385,7 @@ namespace Quaveria
 				ndriver.Task.CruiseWithVehicle(NCar, 15, 786603);
 
 				driving = false;
-				MH = false;
+				DriveByOn = false;
 				Speed = false;
 
 				Print("Driver Continue", 4000);
