@@ -44,13 +44,13 @@ namespace Quaveria
 
             // Any exit from the car, including one the script did not start, resets the flags, so
             // a later key press cannot act on a stale ride.
-            if (!playerPed.IsInVehicle()) { ModOn = false; driving = false; DriveByOn = false; Speed = false; }
+            if (!playerPed.IsInVehicle()) { ModOn = false; driving = false; DriveByOn = false; NextRouteFast = false; }
 
-            if (playerPed.IsDead) { ModOn = false; driving = false; DriveByOn = false; Speed = false; }
+            if (playerPed.IsDead) { ModOn = false; driving = false; DriveByOn = false; NextRouteFast = false; }
         }
         /// <summary>
-        /// Only one branch runs per key press. The flags ModOn, driving, DriveByOn and Speed are the
-        /// whole state shared between keys and ticks.
+        /// Only one branch runs per key press. The flags ModOn, driving, DriveByOn and NextRouteFast
+        /// are the whole state shared between keys and ticks.
         /// </summary>
         private void Passenger_KeyDown(object sender, KeyEventArgs e)
         {
@@ -116,7 +116,7 @@ namespace Quaveria
                     Print("Switch Seats", 5000);
                     ModOn = false;
                     driving = false;
-                    Speed = false;
+                    NextRouteFast = false;
                 }
             }
             else if (e.KeyCode == ExitVehicle)
@@ -127,16 +127,16 @@ namespace Quaveria
                     ModOn = false;
                     driving = false;
                     DriveByOn = false;
-                    Speed = false;
+                    NextRouteFast = false;
                 }
             }
             else if (e.KeyCode == DriveWP)
             {
                 Ped playerPed = Game.Player.Character;
                 Vehicle veh = playerPed.CurrentVehicle;
-                // Speed works as a toggle: when false this press starts a normal-pace drive and
-                // sets it true, so the next press takes the fast branch.
-                if (ModOn == true && veh.Exists() && playerPed.IsInVehicle(veh) && Function.Call<int>(Hash.IS_WAYPOINT_ACTIVE) == 1 && Speed == false)
+                // NextRouteFast works as a toggle: when false this press starts a normal-pace drive
+                // and sets it true, so the next press takes the fast branch.
+                if (ModOn == true && veh.Exists() && playerPed.IsInVehicle(veh) && Function.Call<int>(Hash.IS_WAYPOINT_ACTIVE) == 1 && NextRouteFast == false)
                 {
                     // The waypoint position is read from the first blip found by the iterator.
                     int blipIterator = Function.Call<int>(Hash.GET_BLIP_INFO_ID_ITERATOR, true);
@@ -151,10 +151,10 @@ namespace Quaveria
                         Print("Drive To Waypoint", 4000);
                         Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
                         driving = true;
-                        Speed = true;
+                        NextRouteFast = true;
                     }
                 }
-                else if (ModOn == true && veh.Exists() && playerPed.IsInVehicle(veh) && Function.Call<int>(Hash.IS_WAYPOINT_ACTIVE) == 1 && Speed == true)
+                else if (ModOn == true && veh.Exists() && playerPed.IsInVehicle(veh) && Function.Call<int>(Hash.IS_WAYPOINT_ACTIVE) == 1 && NextRouteFast == true)
                 {
                     int blipIterator = Function.Call<int>(Hash.GET_BLIP_INFO_ID_ITERATOR, true);
                     int blipIndex = Function.Call<int>(Hash.GET_FIRST_BLIP_INFO_ID, blipIterator);
@@ -162,8 +162,8 @@ namespace Quaveria
                     Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, veh, -1);
                     if (driver.Exists() && driver.IsInVehicle(veh))
                     {
-                        // The fast run uses speed 24 with driving-style flag 4 and resets Speed,
-                        // so presses alternate between normal and fast pace.
+                        // The fast run uses speed 24 with driving-style flag 4 and resets
+                        // NextRouteFast, so presses alternate between normal and fast pace.
                         driver.Task.DriveTo(veh, wpCoords, 20.0f, 24, 4);
                         Function.Call((Hash)0x1509C089ADC208BF, driver, true);
                         Function.Call((Hash)0x46F2193B3AD1D891, driver, true);
@@ -172,7 +172,7 @@ namespace Quaveria
                         Print("Drive To Waypoint (Fast)", 4000);
                         Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
                         driving = true;
-                        Speed = false;
+                        NextRouteFast = false;
                     }
                 }
             }
@@ -209,9 +209,9 @@ namespace Quaveria
                     Function.Call((Hash)0xEB6FB9D48DDE23EC, driver, true);
                     veh.CanTiresBurst = false;
                     DriveByOn = true;
-                    // Drive-by drops any waypoint route, so it clears driving and Speed.
+                    // Drive-by drops any waypoint route, so it clears driving and NextRouteFast.
                     driving = false;
-                    Speed = false;
+                    NextRouteFast = false;
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
                     Print("Drive By Enabled", 4000);
                 }
@@ -228,7 +228,7 @@ namespace Quaveria
                     veh.CanTiresBurst = true;
                     DriveByOn = false;
                     driving = false;
-                    Speed = false;
+                    NextRouteFast = false;
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
                     Print("Drive By Disabled", 4000);
                 }
@@ -248,7 +248,7 @@ namespace Quaveria
                 Print("Arrived At Destination", 4000);
                 driving = false;
                 DriveByOn = false;
-                Speed = false;
+                NextRouteFast = false;
                 Routecont();
             }
         }
@@ -276,7 +276,7 @@ namespace Quaveria
                 driver.Task.CruiseWithVehicle(curveh, 15.0f, 786603);
                 driving = false;
                 DriveByOn = false;
-                Speed = false;
+                NextRouteFast = false;
                 Print("Driver Continue", 4000);
             }
             else if (aucdriver.Exists() && aucveh.Exists() && aucdriver.IsInVehicle(aucveh))
@@ -287,7 +287,7 @@ namespace Quaveria
                 aucdriver.Task.CruiseWithVehicle(aucveh, 15.0f, 786603);
                 driving = false;
                 DriveByOn = false;
-                Speed = false;
+                NextRouteFast = false;
                 Print("Driver Continue", 4000);
             }
         }

@@ -23,7 +23,7 @@ namespace Quaveria
 		/// Alternates the DriveWP key between normal and fast routes: false means the next press
 		/// sends a normal route, true means the next press sends a fast one.
 		/// </summary>
-		bool Speed;
+		bool NextRouteFast;
 
 		public Passenger()
 		{
@@ -68,7 +68,7 @@ namespace Quaveria
 				ModOn = false;
 				driving = false;
 				DriveByOn = false;
-				Speed = false;
+				NextRouteFast = false;
 			}
 
 			if (Player.IsDead)
@@ -76,7 +76,7 @@ namespace Quaveria
 				ModOn = false;
 				driving = false;
 				DriveByOn = false;
-				Speed = false;
+				NextRouteFast = false;
 			}
 
 			return;
@@ -171,7 +171,7 @@ namespace Quaveria
 
 					ModOn = false;
 					driving = false;
-					Speed = false;
+					NextRouteFast = false;
 				}
 
 			}
@@ -187,7 +187,7 @@ namespace Quaveria
 					ModOn = false;
 					driving = false;
 					DriveByOn = false;
-					Speed = false;
+					NextRouteFast = false;
 				}
 			}
 
@@ -196,9 +196,9 @@ namespace Quaveria
 				Ped Player = Game.Player.Character;
 				Vehicle PlayerCur = Player.CurrentVehicle;
 
-				// Each press alternates normal and fast routes via Speed, so the first press is
-				// normal speed and the next is fast.
-				if (ModOn && PlayerCur.Exists() && Player.IsInVehicle(PlayerCur) && Function.Call<bool>(Hash.IS_WAYPOINT_ACTIVE) && !Speed)
+				// Each press alternates normal and fast routes via NextRouteFast, so the first press
+				// is normal speed and the next is fast.
+				if (ModOn && PlayerCur.Exists() && Player.IsInVehicle(PlayerCur) && Function.Call<bool>(Hash.IS_WAYPOINT_ACTIVE) && !NextRouteFast)
 				{
 					int WPicon = Function.Call<int>((Hash)0x186E5D252FA50E7D, true);
 					int WPblip = Function.Call<int>(Hash.GET_FIRST_BLIP_INFO_ID, WPicon);
@@ -219,11 +219,11 @@ namespace Quaveria
 						Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
 
 						driving = true;
-						Speed = true;
+						NextRouteFast = true;
 					}
 				}
 
-				else if (ModOn && PlayerCur.Exists() && Player.IsInVehicle(PlayerCur) && Function.Call<bool>(Hash.IS_WAYPOINT_ACTIVE) && Speed)
+				else if (ModOn && PlayerCur.Exists() && Player.IsInVehicle(PlayerCur) && Function.Call<bool>(Hash.IS_WAYPOINT_ACTIVE) && NextRouteFast)
 				{
 					int WPicon = Function.Call<int>((Hash)0x186E5D252FA50E7D, true);
 					int WPblip = Function.Call<int>(Hash.GET_FIRST_BLIP_INFO_ID, WPicon);
@@ -246,7 +246,7 @@ namespace Quaveria
 						Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
 
 						driving = true;
-						Speed = false;
+						NextRouteFast = false;
 					}
 				}
 			}
@@ -295,7 +295,7 @@ namespace Quaveria
 					DriveByOn = true;
 					// Drive-by replaces any waypoint route, so route flags are cleared.
 					driving = false;
-					Speed = false;
+					NextRouteFast = false;
 
 					Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
 
@@ -317,7 +317,7 @@ namespace Quaveria
 
 					DriveByOn = false;
 					driving = false;
-					Speed = false;
+					NextRouteFast = false;
 
 					Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
 
@@ -343,7 +343,7 @@ namespace Quaveria
 
 				driving = false;
 				DriveByOn = false;
-				Speed = false;
+				NextRouteFast = false;
 
 				Routecont();
 			}
@@ -372,7 +372,7 @@ namespace Quaveria
 				driver.Task.CruiseWithVehicle(PlayerCur, 15, 786603);
 				driving = false;
 				DriveByOn = false;
-				Speed = false;
+				NextRouteFast = false;
 
 				Print("Driver Continue", 4000);
 			}
@@ -386,7 +386,7 @@ namespace Quaveria
 
 				driving = false;
 				DriveByOn = false;
-				Speed = false;
+				NextRouteFast = false;
 
 				Print("Driver Continue", 4000);
 			}
