@@ -69,13 +69,13 @@ namespace Quaveria
                 // otherwise the key falls through to the seat-swap branch.
                 if (aucveh.Exists() && !playerPed.IsInVehicle(aucveh) && driver.Exists())
                 {
-                    int pgHash = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
-                    int dvHash = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
-                    Function.Call((Hash)0x9F3480FE65DB31B5, driver, dvHash);
+                    int playerGroup = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
+                    int driverGroup = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
+                    Function.Call((Hash)0x9F3480FE65DB31B5, driver, driverGroup);
                     // Both directions are set, since a relationship between two groups applies
                     // only one way per call.
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, pgHash, dvHash);
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, dvHash, pgHash);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, playerGroup, driverGroup);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, driverGroup, playerGroup);
                     Function.Call(Hash.GIVE_DELAYED_WEAPON_TO_PED, driver, Function.Call<int>(Hash.GET_HASH_KEY, "WEAPON_SMG"), 5000, true);
                     Function.Call(Hash.SET_PED_ACCURACY, driver, 100);
                     Function.Call((Hash)0x7BF835BB9E2698C8, driver, 5000, 0);
@@ -101,15 +101,15 @@ namespace Quaveria
                 {
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
                     playerPed.Task.ShuffleToNextVehicleSeat(aucveh2);
-                    int pgHash = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
+                    int playerGroup = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
                     // The driver here is the ped beside the closest car found above, not
                     // necessarily the one in the player's current car.
-                    int dvHash = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
+                    int driverGroup = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
                     driver.BlockPermanentEvents = false;
                     // Group relationships are set back to 255 both ways, undoing the values
                     // applied on boarding.
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, pgHash, dvHash);
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, dvHash, pgHash);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, playerGroup, driverGroup);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, driverGroup, playerGroup);
                     driver.CanBeDraggedOutOfVehicle = true;
                     driver.CanBeKnockedOffBike = true;
                     playerPed.CanBeDraggedOutOfVehicle = true;
@@ -186,11 +186,11 @@ namespace Quaveria
                 // DriveByOn marks drive-by mode; each press flips it on or off.
                 if (veh.Exists() && driver.IsInVehicle(veh) && ModOn == true && DriveByOn == false)
                 {
-                    int pgHash = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
-                    int dvHash = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
-                    Function.Call((Hash)0x9F3480FE65DB31B5, driver, dvHash);
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, pgHash, dvHash);
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, dvHash, pgHash);
+                    int playerGroup = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
+                    int driverGroup = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
+                    Function.Call((Hash)0x9F3480FE65DB31B5, driver, driverGroup);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, playerGroup, driverGroup);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, driverGroup, playerGroup);
                     Function.Call(Hash.GIVE_DELAYED_WEAPON_TO_PED, driver, Function.Call<int>(Hash.GET_HASH_KEY, "WEAPON_SMG"), 5000, true);
                     Function.Call(Hash.SET_PED_ACCURACY, driver, 100);
                     Function.Call((Hash)0x7BF835BB9E2698C8, driver, 5000, 0);
@@ -217,10 +217,10 @@ namespace Quaveria
                 }
                 else if (veh.Exists() && driver.IsInVehicle(veh) && ModOn == true && DriveByOn == true)
                 {
-                    int pgHash = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
-                    int dvHash = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, pgHash, dvHash);
-                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, dvHash, pgHash);
+                    int playerGroup = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
+                    int driverGroup = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, playerGroup, driverGroup);
+                    Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, driverGroup, playerGroup);
                     // On turning drive-by off, the driver returns to normal-pace cruising and
                     // loses invincibility.
                     driver.Task.CruiseWithVehicle(veh, 15.0f, 786603);

@@ -102,15 +102,15 @@ namespace Quaveria
 				// player to board as passenger.
 				if (NCar.Exists() && !Player.IsInVehicle(NCar) && driver.Exists())
 				{
-					int DriverRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
-					int PassengerRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
+					int PlayerGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
+					int DriverGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
 
-					Function.Call(Hash.SET_PED_AS_GROUP_MEMBER, driver, PassengerRelationship);
+					Function.Call(Hash.SET_PED_AS_GROUP_MEMBER, driver, DriverGroup);
 
 					// Relationship 1 is set in both directions so the driver and player do not
 					// turn on each other.
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, DriverRelationship, PassengerRelationship);
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, PassengerRelationship, DriverRelationship);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, PlayerGroup, DriverGroup);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 1, DriverGroup, PlayerGroup);
 
 					Function.Call(Hash.GIVE_DELAYED_WEAPON_TO_PED, driver, Function.Call<int>(Hash.GET_HASH_KEY, "WEAPON_SMG"), 5000, true);
 
@@ -153,15 +153,15 @@ namespace Quaveria
 					// restored.
 					Player.Task.ShuffleToNextVehicleSeat(PlayerCur);
 
-					int DriverRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
+					int PlayerGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
 					// Uses the driver found near the player on this key press, not necessarily the
 					// driver of the current car.
-					int PassengerRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
+					int DriverGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
 
 					driver.BlockPermanentEvents = false;
 
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, DriverRelationship, PassengerRelationship);
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, PassengerRelationship, DriverRelationship);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, PlayerGroup, DriverGroup);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 255, DriverGroup, PlayerGroup);
 
 					driver.CanBeDraggedOutOfVehicle = true;
 					driver.CanBeKnockedOffBike = true;
@@ -262,14 +262,14 @@ namespace Quaveria
 				// branches require the player to be in passenger mode.
 				if (PlayerCur.Exists() && driver.IsInVehicle(PlayerCur) && ModOn && !DriveByOn)
 				{
-					int DriverRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
-					int PassengerRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
+					int PlayerGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
+					int DriverGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
 
-					Function.Call(Hash.SET_PED_AS_GROUP_MEMBER, driver, PassengerRelationship);
+					Function.Call(Hash.SET_PED_AS_GROUP_MEMBER, driver, DriverGroup);
 
 					// Relationship 4 both ways while drive-by is on; turning it off sets 3.
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, DriverRelationship, PassengerRelationship);
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, PassengerRelationship, DriverRelationship);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, PlayerGroup, DriverGroup);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 4, DriverGroup, PlayerGroup);
 
 					Function.Call(Hash.GIVE_DELAYED_WEAPON_TO_PED, driver, Function.Call<int>(Hash.GET_HASH_KEY, "WEAPON_SMG"), 5000, true);
 
@@ -304,11 +304,11 @@ namespace Quaveria
 
 				else if (PlayerCur.Exists() && driver.IsInVehicle(PlayerCur) && ModOn && DriveByOn)
 				{
-					int DriverRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
-					int PassengerRelationship = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
+					int PlayerGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, Player);
+					int DriverGroup = Function.Call<int>(Hash.GET_PLAYER_GROUP, driver);
 
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, DriverRelationship, PassengerRelationship);
-					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, PassengerRelationship, DriverRelationship);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, PlayerGroup, DriverGroup);
+					Function.Call(Hash.SET_RELATIONSHIP_BETWEEN_GROUPS, 3, DriverGroup, PlayerGroup);
 
 					driver.Task.CruiseWithVehicle(PlayerCur, 15, 786603);
 					driver.IsInvincible = false;
