@@ -60,14 +60,14 @@ namespace Quaveria
                 Vector3 position = playerPed.Position;
                 // Searches only 5 units around the player; with nothing in range, the key does
                 // nothing.
-                Vehicle aucveh = World.GetClosestVehicle(position, 5.0f);
-                Vehicle aucveh2 = playerPed.CurrentVehicle;
-                if (aucveh == null) { return; }
+                Vehicle closestVeh = World.GetClosestVehicle(position, 5.0f);
+                Vehicle curveh = playerPed.CurrentVehicle;
+                if (closestVeh == null) { return; }
                 // Seat -1 is the driver's seat.
-                Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, aucveh, -1);
+                Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, closestVeh, -1);
                 // Boarding needs a car the player is not already in and an existing driver;
                 // otherwise the key falls through to the seat-swap branch.
-                if (aucveh.Exists() && !playerPed.IsInVehicle(aucveh) && driver.Exists())
+                if (closestVeh.Exists() && !playerPed.IsInVehicle(closestVeh) && driver.Exists())
                 {
                     int playerGroup = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
                     int driverGroup = Function.Call<int>((Hash)0x0D127585F77030AF, driver);
@@ -82,7 +82,7 @@ namespace Quaveria
                     Function.Call((Hash)0x7BF835BB9E2698C8, playerPed, 5000, 0);
                     Function.Call((Hash)0x6E8834B52EC20C77, driver, true);
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
-                    playerPed.Task.EnterVehicle(aucveh, VehicleSeat.Passenger);
+                    playerPed.Task.EnterVehicle(closestVeh, VehicleSeat.Passenger);
                     driver.CanBeDraggedOutOfVehicle = false;
                     driver.CanBeKnockedOffBike = false;
                     playerPed.CanBeDraggedOutOfVehicle = false;
@@ -91,16 +91,16 @@ namespace Quaveria
                     // Wait blocks this script for 7 seconds so the player has time to reach the
                     // seat before the driver is told to cruise.
                     Wait(7000);
-                    Print(aucveh.DisplayName, 3000);
+                    Print(closestVeh.DisplayName, 3000);
                     driver.BlockPermanentEvents = true;
                     // 15 is the cruise speed and 786603 the driving-style flag set; the same pair
                     // is reused for every normal-pace cruise below.
-                    driver.Task.CruiseWithVehicle(aucveh, 15.0f, 786603);
+                    driver.Task.CruiseWithVehicle(closestVeh, 15.0f, 786603);
                 }
-                else if (ModOn == true && aucveh2.Exists())
+                else if (ModOn == true && curveh.Exists())
                 {
                     Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
-                    playerPed.Task.ShuffleToNextVehicleSeat(aucveh2);
+                    playerPed.Task.ShuffleToNextVehicleSeat(curveh);
                     int playerGroup = Function.Call<int>((Hash)0x0D127585F77030AF, playerPed);
                     // The driver here is the ped beside the closest car found above, not
                     // necessarily the one in the player's current car.
@@ -261,9 +261,9 @@ namespace Quaveria
             Ped playerPed = Game.Player.Character;
             Vector3 position = playerPed.Position;
             Vehicle curveh = playerPed.CurrentVehicle;
-            Vehicle aucveh = World.GetClosestVehicle(position, 5.0f);
+            Vehicle closestVeh = World.GetClosestVehicle(position, 5.0f);
             Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, curveh, -1);
-            Ped aucdriver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, aucveh, -1);
+            Ped closestDriver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, closestVeh, -1);
             if (driver.Exists() && curveh.Exists() && driver.IsInVehicle(curveh))
             {
                 // Pauses 5 seconds before the driver starts off again. The Wait blocks the tick
@@ -279,12 +279,12 @@ namespace Quaveria
                 NextRouteFast = false;
                 Print("Driver Continue", 4000);
             }
-            else if (aucdriver.Exists() && aucveh.Exists() && aucdriver.IsInVehicle(aucveh))
+            else if (closestDriver.Exists() && closestVeh.Exists() && closestDriver.IsInVehicle(closestVeh))
             {
                 Wait(5000);
-                aucdriver.Task.ClearAll();
-                aucdriver.Task.WarpIntoVehicle(aucveh, VehicleSeat.Driver);
-                aucdriver.Task.CruiseWithVehicle(aucveh, 15.0f, 786603);
+                closestDriver.Task.ClearAll();
+                closestDriver.Task.WarpIntoVehicle(closestVeh, VehicleSeat.Driver);
+                closestDriver.Task.CruiseWithVehicle(closestVeh, 15.0f, 786603);
                 driving = false;
                 DriveByOn = false;
                 NextRouteFast = false;
