@@ -41,7 +41,7 @@ namespace Quaveria
 			Vehicle PlayerCur = Player.CurrentVehicle;
 
 			 if (ModOn && Player.IsInVehicle())
-			{ Function.Call((Hash)1195764362099706803, true); }
+			{ Function.Call((Hash)0x1098355A16064BB3, true); }
 
 
 			if (Function.Call<bool>(Hash.IS_WAYPOINT_ACTIVE))
@@ -115,8 +115,8 @@ namespace Quaveria
 					Function.Call(Hash.GIVE_DELAYED_WEAPON_TO_PED, driver, Function.Call<int>(Hash.GET_HASH_KEY, "WEAPON_SMG"), 5000, true);
 
 					Function.Call(Hash.SET_PED_ACCURACY, driver, 100);
-					Function.Call((Hash)8932948940817864904, driver, 5000, 0);
-					Function.Call((Hash)8932948940817864904, Player, 5000, 0);
+					Function.Call((Hash)0x7BF835BB9E2698C8, driver, 5000, 0);
+					Function.Call((Hash)0x7BF835BB9E2698C8, Player, 5000, 0);
 					Function.Call(Hash.SET_PLAYER_CAN_DO_DRIVE_BY, driver, true);
 
 					Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "NAV_UP_DOWN", "HUD_FRONTEND_DEFAULT_SOUNDSET", 0);
@@ -182,7 +182,7 @@ namespace Quaveria
 
 				if (ModOn && Player.IsInVehicle())
 				{
-					Function.Call((Hash)1195764362099706803, false);
+					Function.Call((Hash)0x1098355A16064BB3, false);
 
 					ModOn = false;
 					driving = false;
@@ -205,7 +205,7 @@ namespace Quaveria
 					Vector3 WPpos = Function.Call<Vector3>(Hash.GET_BLIP_COORDS, WPblip);
 
 					Ped driver = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PlayerCur, -1);
-					Function.Call((Hash)9287731872057256153);
+					Function.Call((Hash)0x80E4A6EDDB0BE8D9);
 
 
 					if (driver.Exists() && driver.IsInVehicle(PlayerCur))
@@ -236,8 +236,8 @@ namespace Quaveria
 						// Fast route: speed 24 with style 4, plus AvoidTrafficExtremely and
 						// steering around vehicles.
 						driver.Task.DriveTo(PlayerCur, WPpos, 20, 24, 4);
-						Function.Call((Hash)1515954447145109695, driver, true);
-						Function.Call((Hash)5112176269199530129, driver, true);
+						Function.Call((Hash)0x1509C089ADC208BF, driver, true);
+						Function.Call((Hash)0x46F2193B3AD1D891, driver, true);
 						Function.Call(Hash.SET_PED_STEERS_AROUND_VEHICLES, driver, true);
 						driver.DrivingStyle = DrivingStyle.AvoidTrafficExtremely;
 
@@ -274,8 +274,8 @@ namespace Quaveria
 					Function.Call(Hash.GIVE_DELAYED_WEAPON_TO_PED, driver, Function.Call<int>(Hash.GET_HASH_KEY, "WEAPON_SMG"), 5000, true);
 
 					Function.Call(Hash.SET_PED_ACCURACY, driver, 100);
-					Function.Call((Hash)8932948940817864904, driver, 5000, 0);
-					Function.Call((Hash)8932948940817864904, Player, 5000, 0);
+					Function.Call((Hash)0x7BF835BB9E2698C8, driver, 5000, 0);
+					Function.Call((Hash)0x7BF835BB9E2698C8, Player, 5000, 0);
 					Function.Call(Hash.SET_PLAYER_CAN_DO_DRIVE_BY, driver, true);
 
 					driver.BlockPermanentEvents = true;
@@ -285,9 +285,9 @@ namespace Quaveria
 					driver.IsInvincible = true;
 					driver.CanBeKnockedOffBike = false;
 					driver.DrivingStyle = DrivingStyle.AvoidTrafficExtremely;
-					Function.Call((Hash)4982135451075216987, driver, true);
-					Function.Call((Hash)1515954447145109695, driver, true);
-					Function.Call((Hash)5112176269199530129, driver, true);
+					Function.Call((Hash)0x452419CBD838065B, driver, true);
+					Function.Call((Hash)0x1509C089ADC208BF, driver, true);
+					Function.Call((Hash)0x46F2193B3AD1D891, driver, true);
 					Function.Call(Hash.SET_PED_STEERS_AROUND_VEHICLES, driver, true);
 
 					PlayerCur.CanTiresBurst = false;
