@@ -78,8 +78,6 @@ namespace Quaveria
 				DriveByOn = false;
 				NextRouteFast = false;
 			}
-
-			return;
 		}
 
 
