@@ -28,7 +28,6 @@ namespace Quaveria
         private void Passenger_Tick(object sender, EventArgs e)
         {
             var playerPed = Game.Player.Character;
-            var veh = playerPed.CurrentVehicle;
             // Repeats the raw native call with true on every tick while the mod is on; the exit
             // key sends it false once and switches the mod off, which stops the repeats.
             if (ModOn == true) { Function.Call((Hash)0x1098355A16064BB3, true); }

@@ -38,7 +38,6 @@ namespace Quaveria
 		void Passenger_Tick(object sender, EventArgs e)
 		{
 			Ped Player = Game.Player.Character;
-			Vehicle PlayerCur = Player.CurrentVehicle;
 
 			 if (ModOn && Player.IsInVehicle())
 			{ Function.Call((Hash)0x1098355A16064BB3, true); }
