@@ -63,7 +63,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job1_WritesTheDefaultKeysWhenMissingAndReadsThemBack()
+        public void WritesTheDefaultKeysWhenMissingAndReadsThemBack()
         {
             script = new Passenger();
             Assert.True(File.Exists("scripts/Passenger.ini"));
@@ -74,7 +74,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job1_AUsersFileBindsAnotherKey()
+        public void AUsersFileBindsAnotherKey()
         {
             File.WriteAllText("scripts/Passenger.ini", ".Keys\r\nEnterVehicle = G\r\nDriveWP = Space\r\nDriveBy = Delete\r\nExitVehicle = F");
             script = new Passenger();
@@ -96,7 +96,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job2_BoardsADrivenCarAsPassenger()
+        public void BoardsADrivenCarAsPassenger()
         {
             Board();
             Assert.True(player.IsInVehicle(car));
@@ -128,7 +128,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job3_TakesTheWheel()
+        public void TakesTheWheel()
         {
             Board();
             World.SetWaypoint(waypoint);
@@ -144,7 +144,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job4_DrivesToTheWaypointThenFast()
+        public void DrivesToTheWaypointThenFast()
         {
             Board();
             World.SetWaypoint(waypoint);
@@ -172,7 +172,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job5_ArrivesAndCruisesOn()
+        public void ArrivesAndCruisesOn()
         {
             Board();
             World.SetWaypoint(waypoint);
@@ -190,7 +190,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job6_SwitchesDriveByOnAndOff()
+        public void SwitchesDriveByOnAndOff()
         {
             Board();
             Press(Keys.Delete);
@@ -224,7 +224,7 @@ namespace Quaveria.Tests
         }
 
         [Fact]
-        public void Job7_ExitKeyLeavesPassengerMode()
+        public void ExitKeyLeavesPassengerMode()
         {
             Board();
             World.SetWaypoint(waypoint);
